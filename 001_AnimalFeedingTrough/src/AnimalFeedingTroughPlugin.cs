@@ -47,7 +47,7 @@ namespace AnimalFeedingTrough
 
         private void OnDestroy()
         {
-            new Harmony(PluginGuid).UnpatchSelf();
+            new Harmony(PluginGuid).UnpatchAll(PluginGuid);
             PrefabManager.OnVanillaPrefabsAvailable -= RegisterTrough;
         }
 

@@ -22,7 +22,7 @@ internal static class TroughVariantIcons
         }
 
         // Known variants use their embedded icons.
-        if (variant == TroughVariant.Normal)
+        if (variant == TroughVariant.Standard)
         {
             return Icons[variant] = TroughModelV3.CreateIcon();
         }

@@ -15,8 +15,11 @@ namespace Valheim_Build_Camera
         // update camera position
         [HarmonyPatch(typeof(GameCamera), "UpdateCamera")]
         [HarmonyPrefix]
-        public static void updateCamera(ref GameCamera __instance, ref Boolean __runOriginal)
+        public static Boolean updateCamera(ref GameCamera __instance)
         {
+            // Returned rather than taken by ref: Harmony 2.4.3 emits invalid code for a by-ref
+            // __runOriginal.
+            Boolean __runOriginal;
             // if build mode is enabled, update build camera
             if (isInBuildMode())
             {
@@ -31,6 +34,7 @@ namespace Valheim_Build_Camera
             {
                 __runOriginal = true;
             }
+            return __runOriginal;
         }
     }
 }

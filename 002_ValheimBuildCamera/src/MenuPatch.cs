@@ -13,18 +13,16 @@ namespace Valheim_Build_Camera
         // prevent player to escape with menu key from build mode
         [HarmonyPatch(typeof(Menu), nameof(Menu.IsVisible))]
         [HarmonyPrefix]
-        public static Boolean isVisible(ref Boolean __result, ref Boolean __runOriginal)
+        public static Boolean isVisible(ref Boolean __result)
         {
-            // set __runOriginal to false to block starting an original method Menu.IsVisible
+            // returning false blocks starting an original method Menu.IsVisible
             // if build camera is open, override return value
             if (BuildCameraUi.windowConfigs.isOpen == true)
             {
                 // Reporting the menu as open keeps the escape key from opening the game menu on
                 // top of the settings window.
                 __result = true;
-                __runOriginal = false;
-                // With a bool-returning prefix, returning false is what skips the original method;
-                // setting __runOriginal does the same thing.
+                // With a bool-returning prefix, returning false is what skips the original method.
                 return false;
             }
             else
@@ -34,14 +32,13 @@ namespace Valheim_Build_Camera
         // prevent player to escape with menu key from build mode
         [HarmonyPatch(typeof(Menu), nameof(Menu.IsActive))]
         [HarmonyPrefix]
-        public static Boolean isActive(ref Boolean __result, ref Boolean __runOriginal)
+        public static Boolean isActive(ref Boolean __result)
         {
-            // set __runOriginal to false to block starting an original method Menu.IsActive
+            // returning false blocks starting an original method Menu.IsActive
             // if build camera is open, override return value
             if (BuildCameraUi.windowConfigs.isOpen == true)
             {
                 __result = true;
-                __runOriginal = false;
                 return false;
             }
             else

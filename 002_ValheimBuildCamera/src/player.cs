@@ -29,8 +29,11 @@ namespace Valheim_Build_Camera
         // update player interaction if in build mode
         [HarmonyPatch(typeof(Player), "Update")]
         [HarmonyPrefix]
-        public static void getPlayerItem(ref Player __instance, ref Boolean __runOriginal)
+        public static Boolean getPlayerItem(ref Player __instance)
         {
+            // Returned rather than taken by ref: Harmony 2.4.3 emits invalid code for a by-ref
+            // __runOriginal.
+            Boolean __runOriginal;
             // only work for local player and local player is not null
             if (gosub.isLocalPlayer(in __instance) == true &&
                 gosub.isInBuildMode() == true)
@@ -51,7 +54,7 @@ namespace Valheim_Build_Camera
 
                     // block player actions
                     if (Traverse.Create(__instance).Method("TakeInput").GetValue<Boolean>() == false)
-                        return;
+                        return __runOriginal;
 
                     // hot bar inventory support
                     for (Int32 i = 1; i <= 8; i++)
@@ -164,7 +167,7 @@ namespace Valheim_Build_Camera
                                     MethodInfo mInfoDoInteractAnimation = AccessTools.Method(typeof(Player), "DoInteractAnimation");
                                     // The interact animation is only played when Interact reports
                                     // success.
-                                    mInfoDoInteractAnimation.Invoke(__instance, new Object[] { (interactable as MonoBehaviour).gameObject });
+                                    mInfoDoInteractAnimation.Invoke(__instance, new object[] { (interactable as MonoBehaviour).gameObject });
                                 }
                             }
                         }
@@ -220,6 +223,7 @@ namespace Valheim_Build_Camera
             {
                 __runOriginal = true;
             }
+            return __runOriginal;
         }
 
         // switch modes
@@ -290,30 +294,27 @@ namespace Valheim_Build_Camera
         // update input in native game framework
         [HarmonyPatch(typeof(PlayerController), "TakeInput")]
         [HarmonyPrefix]
-        public static Boolean inputPlayerController(ref Boolean __result, ref Boolean __runOriginal)
+        public static Boolean inputPlayerController(ref Boolean __result)
         {
             // block movements of avatar if config menu in buld mode is open,
-            // set __runOriginal to false to block starting an original method PlayerController.TakeInput
+            // returning false blocks starting an original method PlayerController.TakeInput
             if (BuildCameraUi.windowConfigs.isOpen == true)
             {
                 // TakeInput being false stops the avatar from walking while keys steer the camera
                 // or the settings window.
                 __result = false;
-                __runOriginal = false;
                 return false;
             }
             // block movements of avatar in build mode,
-            // set __runOriginal to false to block starting an original method PlayerController.TakeInput
+            // returning false blocks starting an original method PlayerController.TakeInput
             else if (gosub.isInBuildMode())
             {
                 __result = false;
-                __runOriginal = false;
                 return false;
             }
             // update movements of avatar outside build mode
             else
             {
-                __runOriginal = true;
                 return true;
             }
         }
