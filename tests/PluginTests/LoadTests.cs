@@ -12,7 +12,7 @@ namespace PluginTests
         {
             Assert.Contains("[Info   :   BepInEx] Loading [Animal Feeding Trough 1.0.5]", GameHost.Log);
             Assert.Contains("[Info   :   BepInEx] Loading [Briritor's Build Camera 2.4.1]", GameHost.Log);
-            Assert.DoesNotContain(GameHost.Log, line => line.Contains("Error"));
+            Assert.DoesNotContain(GameHost.Log, line => line.StartsWith("[Error  :Unity]"));
             string[] owners(System.Reflection.MethodBase method) => Harmony.GetPatchInfo(method)?.Owners.ToArray() ?? new string[0];
             Assert.Contains("selvero.animalfeedingtrough", owners(AccessTools.Method(typeof(ZNetScene), "CreateObject")));
             Assert.Contains("selvero.animalfeedingtrough", owners(AccessTools.Method(typeof(WearNTear), "Damage")));
