@@ -35,8 +35,9 @@ public sealed class TroughFeeder : MonoBehaviour
     private ZNetView _view;
     private float _nextSearch;
     private float _nextVisualRefresh;
-    private TroughVariant _variant;
-    private float _lengthScale = 1f;
+    // Serialized so that a placed copy of the prefab keeps the variant that SetVariant gave it.
+    [SerializeField] private TroughVariant _variant;
+    [SerializeField] private float _lengthScale = 1f;
     private ItemDrop _currentServing;
 
     internal void SetVariant(TroughVariant variant)
