@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using StandIn;
+using UnityEngine;
 using Xunit;
 
 // Every test shares one booted stand-in game, as the plug-ins keep static state.
@@ -9,8 +11,9 @@ using Xunit;
 namespace PluginTests
 {
     /// <summary>Boots the stand-in game once, loads both plug-ins as BepInEx does and lets Jotunn announce the vanilla prefabs.</summary>
-    public abstract class HostTest
+    public abstract class HostTest : IDisposable
     {
+        private readonly List<GameObject> m_spawned = new List<GameObject>();
         protected static readonly string ConfigPath = Path.Combine(Path.GetTempPath(), "plugin-tests-" + Guid.NewGuid().ToString("N"));
         protected static readonly AnimalFeedingTrough.AnimalFeedingTroughPlugin TroughPlugin;
 
@@ -21,6 +24,20 @@ namespace PluginTests
             GameHost.LoadPlugin<Valheim_Build_Camera.Atzes_Build_Camera>();
             GameHost.AnnounceVanillaPrefabs();
             GameHost.Frames(2);
+        }
+
+        /// <summary>Places a prefab in the world for this test; it is removed when the test ends.</summary>
+        protected GameObject Spawn(string prefabName, Vector3 position, float yaw = 0f)
+        {
+            GameObject spawned = GameHost.Spawn(prefabName, position, yaw);
+            m_spawned.Add(spawned);
+            return spawned;
+        }
+
+        public virtual void Dispose()
+        {
+            foreach (GameObject spawned in m_spawned) UnityEngine.Object.DestroyImmediate(spawned);
+            GameHost.Frames(1);
         }
     }
 }
