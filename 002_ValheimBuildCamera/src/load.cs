@@ -42,7 +42,7 @@ namespace Valheim_Build_Camera
         /// of 1, the camera range equals the build station range.
         /// </summary>
         public static ConfigEntry<float> cameraRangeMultiplier = configFile.Bind(kernal.Sections.sectionCamera, kernal.Keys.keyCamRangeMulti, getCfg.floatCamRangeMultier, new ConfigDescription(kernal.Descriptions.strCamRangeMulti, new AcceptableValueRange<float>(kernal.Ranges.MinRanges.RangeCamMulti, kernal.Ranges.MaxRanges.RangeCamMulti)));
-        public static ConfigEntry<float> cameraMoveSpeedMultiplier = configFile.Bind(kernal.Sections.sectionCamera, kernal.Keys.keyCamSpeedMulti, getCfg.floatCamSpeedMultiplier, new ConfigDescription(kernal.Descriptions.strCamSpeedMulti, new AcceptableValueRange<float>(kernal.Ranges.MinRanges.IntensityLight, kernal.Ranges.MaxRanges.IntensityLight)));
+        public static ConfigEntry<float> cameraMoveSpeedMultiplier = configFile.Bind(kernal.Sections.sectionCamera, kernal.Keys.keyCamSpeedMulti, getCfg.floatCamSpeedMultiplier, new ConfigDescription(kernal.Descriptions.strCamSpeedMulti, new AcceptableValueRange<float>(kernal.Ranges.MinRanges.SpeedCamMulti, kernal.Ranges.MaxRanges.SpeedCamMulti)));
 
         /* Hotkeys Section */
         public static ConfigEntry<KeyboardShortcut> keyBuildMode = configFile.Bind(kernal.Sections.sectionHotkeys, kernal.Keys.keySwitchBuildCam, getCfg.ksKeyBuildModeSwitch, kernal.Descriptions.strSwitchBuildCam);
