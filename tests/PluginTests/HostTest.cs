@@ -17,14 +17,21 @@ namespace PluginTests
         protected static readonly string ConfigPath = Path.Combine(Path.GetTempPath(), "plugin-tests-" + Guid.NewGuid().ToString("N"));
         protected static readonly AnimalFeedingTrough.AnimalFeedingTroughPlugin TroughPlugin;
 
+        protected static readonly string CameraConfig = Path.Combine(ConfigPath, "Briritor's Build Camera.cfg");
+
         static HostTest()
         {
+            // A user's file: one value set, one outside its range.
+            Directory.CreateDirectory(ConfigPath);
+            File.WriteAllText(CameraConfig, "[Camera]\nCamera_Speed_Multiplier = 2\n\n[BuildLight]\nDistance_Build_Light = 999\n");
             GameHost.Boot(ConfigPath);
             TroughPlugin = GameHost.LoadPlugin<AnimalFeedingTrough.AnimalFeedingTroughPlugin>();
             GameHost.LoadPlugin<Valheim_Build_Camera.Atzes_Build_Camera>();
             GameHost.AnnounceVanillaPrefabs();
             GameHost.Frames(2);
         }
+
+        protected static List<ItemDrop> Drops() => (List<ItemDrop>)HarmonyLib.AccessTools.Field(typeof(ItemDrop), "s_instances").GetValue(null);
 
         /// <summary>Places a prefab in the world for this test; it is removed when the test ends.</summary>
         protected GameObject Spawn(string prefabName, Vector3 position, float yaw = 0f)
