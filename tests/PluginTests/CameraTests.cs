@@ -7,7 +7,8 @@ using Xunit;
 
 namespace PluginTests
 {
-    public class CameraTests : HostTest
+    /// <summary>The avatar, the game camera and a way to switch the build camera on; every test leaves them as it found them.</summary>
+    public abstract class CameraTestBase : HostTest
     {
         protected static Player Avatar => GameHost.LocalPlayer;
         protected static Transform View => GameCamera.instance.transform;
@@ -60,7 +61,10 @@ namespace PluginTests
             Avatar.m_eye.localRotation = Quaternion.identity;
             GameHost.Frames(1);
         }
+    }
 
+    public class CameraTests : CameraTestBase
+    {
         [Fact]
         public void SettingsFileHoldsEverySettingAndReadsValuesBack()
         {
