@@ -18,8 +18,6 @@ namespace UnityEngine
         private readonly int m_id = ++s_nextId;
         public virtual string name { get; set; } = "";
 
-        public int GetInstanceID() => m_id;
-
         /// <summary>The engine's null test: a destroyed object compares equal to null.</summary>
         public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.m_destroyed;
         public static bool operator ==(Object a, Object b) => !a || !b ? !a && !b : ReferenceEquals(a, b);
@@ -171,8 +169,6 @@ namespace UnityEngine
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
         public Transform root => m_parent == null ? this : m_parent.root;
-        public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
@@ -215,8 +211,6 @@ namespace UnityEngine
             return new Vector3(unrotated.x / localScale.x, unrotated.y / localScale.y, unrotated.z / localScale.z);
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
     }
 
@@ -230,7 +224,6 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     /// <summary>
@@ -247,7 +240,6 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount++;
             foreach (string message in new[] { "Update", "LateUpdate", "OnGUI" })
             {
                 foreach (MonoBehaviour behaviour in LiveBehaviours())
