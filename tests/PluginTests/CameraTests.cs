@@ -13,8 +13,6 @@ namespace PluginTests
         protected static Player Avatar => GameHost.LocalPlayer;
         protected static Transform View => GameCamera.instance.transform;
         protected static string LastMessage(MessageHud.MessageType type) => MessageHud.instance.m_shown.Last(m => m.type == type).text;
-        protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
-            Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, was {actual}");
 
         /// <summary>Puts the named tools in the hotbar and takes the first into the right hand with its key.</summary>
         protected static void HoldTools(params string[] tools)

@@ -31,6 +31,9 @@ namespace PluginTests
             GameHost.Frames(2);
         }
 
+        protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
+            Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, was {actual}");
+
         protected static List<ItemDrop> Drops() => (List<ItemDrop>)HarmonyLib.AccessTools.Field(typeof(ItemDrop), "s_instances").GetValue(null);
 
         /// <summary>Places a prefab in the world for this test; it is removed when the test ends.</summary>

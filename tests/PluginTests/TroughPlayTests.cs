@@ -13,7 +13,6 @@ namespace PluginTests
         private static Inventory Stock(GameObject trough) => trough.GetComponent<Container>().GetInventory();
         private static ItemDrop Target(GameObject animal) => (ItemDrop)AccessTools.Field(typeof(MonsterAI), "m_consumeTarget").GetValue(animal.GetComponent<MonsterAI>());
         private static bool FeedShown(GameObject trough) => trough.GetComponentsInChildren<Transform>(true).Single(t => t.name == "VisibleFeed").gameObject.activeSelf;
-        private static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-4f, $"expected {expected}, was {actual}");
         private static int CenterMessages() => MessageHud.instance.m_shown.Count(m => m.type == MessageHud.MessageType.Center && m.text == FoodOnly);
 
         /// <summary>A trough with raspberries and a hungry boar standing beside it, out of reach of the servings.</summary>
