@@ -140,6 +140,7 @@ public class Player : Humanoid
     public void Message(MessageHud.MessageType type, string msg, int amount = 0, Sprite icon = null) =>
         MessageHud.instance?.ShowMessage(type, msg, amount, icon);
 
+    // Declared here so that a patch on Player.OnDamaged sees only the player's damage.
     protected override void OnDamaged(HitData hit) => base.OnDamaged(hit);
 
     protected override void OnDestroy()
