@@ -33,15 +33,18 @@ public class wbench
 	}
 
 	/// <summary>
-	/// Before every range query the value is overwritten with the setting regardless of its current
-	/// size, so in this path the configured value can also lower a station's range.
+	/// Before every range query the value is raised to the setting, as on Start, so a station
+	/// whose range is already larger keeps it.
 	/// </summary>
 	[HarmonyPrefix]
 	[HarmonyPatch(typeof (CraftingStation), "GetStationBuildRange")]
 	public static void setRangeWorkbench(ref CraftingStation __instance)
 	{
-		// range set to the configured value
-		__instance.m_rangeBuild = ModSettings.getCfg.floatRangeBuildWorkbench;
+		// range raised to the configured value
+		if (__instance.m_rangeBuild < ModSettings.getCfg.floatRangeBuildWorkbench)
+		{
+			__instance.m_rangeBuild = ModSettings.getCfg.floatRangeBuildWorkbench;
+		}
 		return;
 	}
 

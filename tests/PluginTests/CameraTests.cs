@@ -208,7 +208,8 @@ namespace PluginTests
             wide.m_rangeBuild = 120f;
             GameHost.Frames(1);
             Assert.Equal(120f, wide.m_rangeBuild);
-            Assert.Equal(100f, wide.GetStationBuildRange());
+            Assert.Equal(120f, wide.GetStationBuildRange());
+            Assert.Equal(120f, wide.m_rangeBuild);
         }
 
         [Fact]
