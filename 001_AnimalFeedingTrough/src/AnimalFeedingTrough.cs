@@ -184,7 +184,7 @@ namespace AnimalFeedingTrough
                 vertices.Add(new Vector3(-x, profile[j].x, profile[j].y));
                 uv.Add(new Vector2(0f, 0f)); uv.Add(new Vector2(uvLength, 0f));
                 uv.Add(new Vector2(uvLength, 1f)); uv.Add(new Vector2(0f, 1f));
-                triangles.AddRange(new[] { start, start + 1, start + 2, start, start + 2, start + 3 });
+                triangles.AddRange(new[] { start, start + 2, start + 1, start, start + 3, start + 2 });
             }
             AddCap(vertices, uv, triangles, profile, -x, false);
             AddCap(vertices, uv, triangles, profile, x, true);

@@ -458,7 +458,7 @@ internal static class TroughVariantGeometry {
         }
 
         private static void AddCornerSupportElbow(Transform root, Material iron, Material support) {
-            AddJointCube(root, "Elbow foot", new Vector3(.46f, .14f, -.46f), new Vector3(.28f, .34f, .28f), Quaternion.identity, iron);
+            AddJointCube(root, "Elbow foot", new Vector3(.46f, .14f, -.46f), new Vector3(.28f, .34f, .28f), Quaternion.identity, support);
             AddJointCube(root, "Elbow flush band X", new Vector3(.39f, .6f, -.626f), new Vector3(.1f, .58f, .025f), Quaternion.identity, iron);
             AddJointCube(root, "Elbow flush band Z", new Vector3(.626f, .6f, -.39f), new Vector3(.025f, .58f, .1f), Quaternion.identity, iron);
         }
