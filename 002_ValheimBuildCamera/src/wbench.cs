@@ -40,11 +40,8 @@ public class wbench
 	[HarmonyPatch(typeof (CraftingStation), "GetStationBuildRange")]
 	public static void setRangeWorkbench(ref CraftingStation __instance)
 	{
-		// range raised to the configured value
-		if (__instance.m_rangeBuild < ModSettings.getCfg.floatRangeBuildWorkbench)
-		{
-			__instance.m_rangeBuild = ModSettings.getCfg.floatRangeBuildWorkbench;
-		}
+		// range raised to the configured value by the same rule as on Start
+		setRangeWorkbench_(ref __instance, ref __instance.m_rangeBuild);
 		return;
 	}
 
