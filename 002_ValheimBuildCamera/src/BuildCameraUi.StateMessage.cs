@@ -5,7 +5,6 @@ using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
 using UnityEngine.UI;
-using static Valheim_Build_Camera.kernal.sys04;
 using System.Security.Cryptography;
 
 namespace Valheim_Build_Camera

@@ -9,7 +9,6 @@ using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
 using UnityEngine.UI;
-using static Valheim_Build_Camera.kernal.sys04;
 namespace Valheim_Build_Camera
 {
 public partial class BuildCameraUi

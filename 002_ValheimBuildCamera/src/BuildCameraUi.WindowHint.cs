@@ -6,7 +6,6 @@ using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
 using UnityEngine.UI;
-using static Valheim_Build_Camera.kernal.sys04;
 
 namespace Valheim_Build_Camera
 {

@@ -210,13 +210,6 @@ namespace Valheim_Build_Camera
     public class kernal
     {
         /// <summary>
-        /// Imported by the UI and workbench files, which use nothing from it.
-        /// </summary>
-        public class sys04
-        {
-        }
-
-        /// <summary>
         /// Labels shown in the settings window. These are display strings only and are not written
         /// to the file.
         /// </summary>

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
-using static Valheim_Build_Camera.kernal.sys04;
 
 namespace Valheim_Build_Camera {
 /// <summary>
