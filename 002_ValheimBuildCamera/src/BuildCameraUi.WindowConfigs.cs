@@ -38,11 +38,11 @@ public partial class BuildCameraUi
 				// Horizontally centred. Vertically, dividing by 2.4 places the window above
 				// centre; at 1080p the top is 1080/2.4 - 337.5 = 112.5.
 				windowRect = new Rect(Screen.width / 2f - winWidth/2, Screen.height / 2.4f - winHeight/2, winWidth, winHeight);
-				if (gosub.isInBuildMode())
+				if (BuildMode.isInBuildMode())
 				{
 					// Build mode is switched off before the game is paused, so the free camera is
 					// not left active beneath the menu.
-					gosub.disableBuildMode(true);
+					BuildMode.disableBuildMode(true);
 				} 	
 				Game.Pause();
 			}

@@ -31,7 +31,7 @@ public partial class BuildCameraUi
 				if (
                     BuildCameraUi.windowConfigs.isOpen // menu is open
                     || Minimap.IsOpen() // map is open
-                    || gosub.playerIsBlocked(p) // is in boat
+                    || BuildMode.playerIsBlocked(p) // is in boat
                     || Hud.instance == null
                     || !Hud.instance.IsVisible() // hud is not visible
                     )
@@ -70,15 +70,15 @@ public partial class BuildCameraUi
 							{
 								txtComponent.text += $"{ModSettings.getCfg.ksKeyBuildModeSwitch}";
 							}
-							// Colour and wording follow gosub.isBuildMode: orange "disable" while
+							// Colour and wording follow BuildMode.isBuildMode: orange "disable" while
 							// build mode is on, green "enable" while it is off.
-							txtComponent.text += "' to <color=" + (gosub.isBuildMode ? "#E65100" : "#00D700") + ">" + (gosub.isBuildMode ? "dis" : "en") + "able</color> Build-Camera";
+							txtComponent.text += "' to <color=" + (BuildMode.isBuildMode ? "#E65100" : "#00D700") + ">" + (BuildMode.isBuildMode ? "dis" : "en") + "able</color> Build-Camera";
 							txtComponent.text += $" or '{ModSettings.getCfg.ksKeyBuildModeSettings}' for settings.";
 						}
 						// Out of workbench range replaces the whole key hint. This runs outside
 						// the null check above, so a hint object with no Text child would throw
 						// here.
-						if (!gosub.isBuildStationInRange(p)) txtComponent.text = "<color=#9F9F00>"+ModSettings.txtUI.txtWarnOutOfRange+"</color>";
+						if (!BuildMode.isBuildStationInRange(p)) txtComponent.text = "<color=#9F9F00>"+ModSettings.txtUI.txtWarnOutOfRange+"</color>";
 						// Checked after the range warning so that danger wins when both apply. It
 						// needs the player to be both sensed and targeted.
 						if (p.IsSensed() && p.IsTargeted()) txtComponent.text = "<color=#FFFF00><b>"+ModSettings.txtUI.txtWarnDangerNearby+"</b></color>";

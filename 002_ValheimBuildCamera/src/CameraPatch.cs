@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 using HarmonyLib;
 
-using static Valheim_Build_Camera.gosub;
+using static Valheim_Build_Camera.BuildMode;
 
 namespace Valheim_Build_Camera
 {

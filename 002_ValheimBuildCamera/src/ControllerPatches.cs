@@ -57,7 +57,7 @@ namespace Valheim_Build_Camera
                 }
 
                 // if build mode is open, block specific button usage for hide and crouch
-                if (gosub.isInBuildMode() &&
+                if (BuildMode.isInBuildMode() &&
                    (name == "JoyHide" ||
                     name == "JoyCrouch"))
                 {
@@ -78,7 +78,7 @@ namespace Valheim_Build_Camera
             public static Boolean blockHoldButtonsInBuildMode(String name, ref Boolean __result)
             {
                 // if build mode is open, block specific button usage for hide and crouch
-                if (gosub.isInBuildMode() &&
+                if (BuildMode.isInBuildMode() &&
                    (name == "JoyHide" ||
                     name == "JoyCrouch"))
                 {

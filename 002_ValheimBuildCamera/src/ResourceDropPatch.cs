@@ -4,7 +4,7 @@ using UnityEngine;
 
 using HarmonyLib;
 
-using static Valheim_Build_Camera.gosub;
+using static Valheim_Build_Camera.BuildMode;
 
 namespace Valheim_Build_Camera
 {

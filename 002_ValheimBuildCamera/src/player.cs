@@ -35,15 +35,15 @@ namespace Valheim_Build_Camera
             // __runOriginal.
             Boolean __runOriginal;
             // only work for local player and local player is not null
-            if (gosub.isLocalPlayer(in __instance) == true &&
-                gosub.isInBuildMode() == true)
+            if (BuildMode.isLocalPlayer(in __instance) == true &&
+                BuildMode.isInBuildMode() == true)
             {
                 // disable build mode if tool not equipped
-                if (gosub.noToolEquipped(in __instance) == true)
+                if (BuildMode.noToolEquipped(in __instance) == true)
                 {
                     // Leaves build mode as soon as the tool is removed, for example by hotbar or
                     // death, so the camera never stays free without a tool.
-                    gosub.disableBuildMode(true);
+                    BuildMode.disableBuildMode(true);
                     // run original player method while build mode off
                     __runOriginal = true;
                 }
@@ -232,14 +232,14 @@ namespace Valheim_Build_Camera
         public static void switchController(ref Player __instance)
         {
             // only update for local player
-            if (gosub.isLocalPlayer(in __instance) == false) return;
+            if (BuildMode.isLocalPlayer(in __instance) == false) return;
 
             // check the esc menu with bool vars if play is runnnung
             Boolean escMenuVisible = Menu.instance != null && Menu.instance.m_root.gameObject.activeSelf;
 
             // The settings key is ignored while the escape menu is open or the player is
             // teleporting, asleep, dead or in a cutscene.
-            if (escMenuVisible == false && gosub.playerIsBlocked(__instance) == false &&
+            if (escMenuVisible == false && BuildMode.playerIsBlocked(__instance) == false &&
                 ModSettings.getCfg.ksKeyBuildModeSettings.IsDown() == true)
             {
                 // open settings menu
@@ -248,7 +248,7 @@ namespace Valheim_Build_Camera
             else
             {
                 // update text build inputs
-                Boolean anyToolEquipped = gosub.isToolEquipped(in __instance);
+                Boolean anyToolEquipped = BuildMode.isToolEquipped(in __instance);
                 // The hint is refreshed every frame, even while the settings window is open.
                 BuildCameraUi.windowHint.hintBuildCamera.setBuildCamHint(anyToolEquipped, __instance);
 
@@ -261,16 +261,16 @@ namespace Valheim_Build_Camera
                     Traverse.Create(__instance).Method("TakeInput").GetValue<Boolean>())
                 {
                     // check for buildstation and equipped tool and if nobody installed build mode
-                    if (!gosub.isInBuildMode() && gosub.isToolEquipped(in __instance) && gosub.isBuildStationInRange(in __instance))
+                    if (!BuildMode.isInBuildMode() && BuildMode.isToolEquipped(in __instance) && BuildMode.isBuildStationInRange(in __instance))
                     {
                         // prepare to turn on build mode to action next update refresh
-                        gosub.enableBuildMode();
+                        BuildMode.enableBuildMode();
                     }
                     // if build mode enabled
-                    else if (gosub.isInBuildMode())
+                    else if (BuildMode.isInBuildMode())
                     {
                         // always show, reason build camera hud stays and player can not see reason after camera breaks
-                        gosub.disableBuildMode(true);
+                        BuildMode.disableBuildMode(true);
                     }
                 }
             }
@@ -282,11 +282,11 @@ namespace Valheim_Build_Camera
         public static void OnPlayerDamaged(Player __instance)
         {
             // ensure calculates once per reason
-            if (gosub.isLocalPlayer(in __instance) == true &&
-                gosub.isInBuildMode() == true)
+            if (BuildMode.isLocalPlayer(in __instance) == true &&
+                BuildMode.isInBuildMode() == true)
             {
                 // Any damage ends build mode so the player can react with their avatar.
-                gosub.disableBuildMode(true);
+                BuildMode.disableBuildMode(true);
                 BuildCameraUi.stateMessage.warnAttack();
             }
         }
@@ -307,7 +307,7 @@ namespace Valheim_Build_Camera
             }
             // block movements of avatar in build mode,
             // returning false blocks starting an original method PlayerController.TakeInput
-            else if (gosub.isInBuildMode())
+            else if (BuildMode.isInBuildMode())
             {
                 __result = false;
                 return false;

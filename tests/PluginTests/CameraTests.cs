@@ -41,13 +41,13 @@ namespace PluginTests
             HoldTools("Hammer", "Hoe");
             GameObject bench = Workbench(new Vector3(0f, 0f, 5f));
             PressSwitch();
-            Assert.True(gosub.isInBuildMode());
+            Assert.True(BuildMode.isInBuildMode());
             return bench;
         }
 
         public override void Dispose()
         {
-            if (gosub.isInBuildMode()) gosub.disableBuildMode(false);
+            if (BuildMode.isInBuildMode()) BuildMode.disableBuildMode(false);
             foreach (string button in new[] { "Forward", "JoyLTrigger", "JoyHide", "Hide" }) ZInput.Release(button);
             PlatformPrefs.SetInt("InvertMouse", 0);
             Game.Unpause();
@@ -92,14 +92,14 @@ namespace PluginTests
             Assert.Equal(0f, demist.GetComponent<Demister>().m_disableForcefieldDelay);
 
             PressSwitch();
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isInBuildMode());
             Assert.Equal("Build-Camera disabled", LastMessage(MessageHud.MessageType.Center));
             Assert.DoesNotContain(View.Cast<Transform>(), t => t.name == "BuildCamGadget");
 
             ZInput.Hold("JoyLTrigger");
             ZInput.Tap("JoyLBumper");
             GameHost.Frames(1);
-            Assert.True(gosub.isInBuildMode());
+            Assert.True(BuildMode.isInBuildMode());
         }
 
         [Fact]
@@ -107,13 +107,13 @@ namespace PluginTests
         {
             GameObject near = Workbench(new Vector3(0f, 0f, 5f));
             PressSwitch();
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isInBuildMode());
 
             Object.DestroyImmediate(near);
             HoldTools("Hammer");
             Workbench(new Vector3(0f, 0f, 120f));
             PressSwitch();
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isInBuildMode());
         }
 
         [Fact]
@@ -121,14 +121,14 @@ namespace PluginTests
         {
             CameraOn();
             Avatar.Damage(new HitData { m_damage = 1f });
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isInBuildMode());
             Assert.Equal("<color=red>Build Mode off: Under Attack!</color>", LastMessage(MessageHud.MessageType.TopLeft));
 
             PressSwitch();
-            Assert.True(gosub.isInBuildMode());
+            Assert.True(BuildMode.isInBuildMode());
             ZInput.Tap("Hotbar1");
             GameHost.Frames(2);
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isInBuildMode());
             Assert.Equal("Build-Camera disabled", LastMessage(MessageHud.MessageType.Center));
         }
 
@@ -171,7 +171,7 @@ namespace PluginTests
 
             Object.Destroy(bench);
             GameHost.Frames(2);
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isInBuildMode());
         }
 
         [Fact]
@@ -191,12 +191,12 @@ namespace PluginTests
 
             ZInput.Tap("Hotbar2");
             GameHost.Frames(1);
-            Assert.True(gosub.isInBuildMode());
-            Assert.True(gosub.isToolEquipped(Avatar));
+            Assert.True(BuildMode.isInBuildMode());
+            Assert.True(BuildMode.isToolEquipped(Avatar));
             ZInput.Hold("Hide");
             GameHost.Frames(2);
-            Assert.False(gosub.isToolEquipped(Avatar));
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isToolEquipped(Avatar));
+            Assert.False(BuildMode.isInBuildMode());
         }
 
         [Fact]

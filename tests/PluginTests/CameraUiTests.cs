@@ -147,7 +147,7 @@ namespace PluginTests
         {
             CameraOn();
             OpenSettings();
-            Assert.False(gosub.isInBuildMode());
+            Assert.False(BuildMode.isInBuildMode());
             Assert.True(Game.IsPaused());
             Assert.True(Menu.IsVisible());
             ZInput.Hold("Forward");

@@ -16,7 +16,7 @@ namespace Valheim_Build_Camera
     /// Holds shared build mode state; everything is static, so there is one camera state per game
     /// process.
     /// </summary>
-    public class gosub
+    public class BuildMode
     {
         // create holder for the gameobject
         private static GameObject gadgetBuildCamera;
