@@ -120,7 +120,7 @@ namespace AnimalFeedingTrough
                 collider.enabled = false;
             // A BoxCollider inherited from the chest is reused; the loop above disabled it, so it
             // is re-enabled below.
-            AssetBundleTroughModel.Instantiate(prefab.transform, variant); BoxCollider collider2 = prefab.GetComponent<BoxCollider>(); if (!collider2) collider2 = prefab.AddComponent<BoxCollider>();
+            AssetBundleTroughModel.Instantiate(prefab.transform, variant); BoxCollider boxCollider = prefab.GetComponent<BoxCollider>(); if (!boxCollider) boxCollider = prefab.AddComponent<BoxCollider>();
             // Corner shapes get two boxes forming an L, the second being the first with x and z
             // swapped. For Corner, one box sits at x -1.15 and measures 3.5 by 1.34; the other
             // sits at z 1.15 and measures 1.34 by 3.5.
@@ -131,14 +131,14 @@ namespace AnimalFeedingTrough
                 float depth = variant == TroughVariant.Corner ? 1.34f : variant == TroughVariant.CornerCompact ? 1.05f : .8f;
                 // The center height stays at 0.5 for every corner size, even when the box height
                 // is below 1.
-                collider2.center = new Vector3(-arm, .5f, 0f);
-                collider2.size = new Vector3(span, height, depth);
+                boxCollider.center = new Vector3(-arm, .5f, 0f);
+                boxCollider.size = new Vector3(span, height, depth);
                 BoxCollider other = prefab.AddComponent<BoxCollider>();
                 other.center = new Vector3(0f, .5f, arm);
                 other.size = new Vector3(depth, height, span);
                 other.enabled = true;
-            } else { collider2.center = TroughVariantGeometry.ColliderCenter(variant);
-                collider2.size = TroughVariantGeometry.ColliderSize(variant); } collider2.enabled = true;
+            } else { boxCollider.center = TroughVariantGeometry.ColliderCenter(variant);
+                boxCollider.size = TroughVariantGeometry.ColliderSize(variant); } boxCollider.enabled = true;
             // GetComponent must find the Container copied from piece_chest_wood. Width equals
             // storageSlots and height is 1, so the six slots form one row.
             Container container = prefab.GetComponent<Container>(); container.m_name = nameToken;

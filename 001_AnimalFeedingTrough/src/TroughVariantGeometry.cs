@@ -320,11 +320,11 @@ internal static class TroughVariantGeometry {
         }
 
 
-        private static void MakeCorner(GameObject first) {
-            BuildFinalCornerModel(first.transform);
+        private static void MakeCorner(GameObject model) {
+            BuildCornerModel(model.transform);
         }
 
-        private static void BuildFinalCornerModel(Transform root) {
+        private static void BuildCornerModel(Transform root) {
             Material wall = null, bottom = null, iron = null, feed = null;
             foreach (Transform child in root.GetComponentsInChildren<Transform>(true)) {
                 Renderer renderer = child.GetComponent<Renderer>();

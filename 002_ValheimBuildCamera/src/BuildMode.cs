@@ -221,12 +221,12 @@ namespace Valheim_Build_Camera
             Vector3 f = GameCamera.instance.transform.forward;
             // Moves along the camera's own axes, so looking down and pressing forward also drops
             // the camera.
-            Vector3 r1 = GameCamera.instance.transform.right;
+            Vector3 r = GameCamera.instance.transform.right;
             Vector3 u = Vector3.up;
 
             // get keyboard input
-            if (ZInput.GetButton("Left")) movement -= r1;
-            if (ZInput.GetButton("Right")) movement += r1;
+            if (ZInput.GetButton("Left")) movement -= r;
+            if (ZInput.GetButton("Right")) movement += r;
             if (ZInput.GetButton("Forward")) movement += f;
             if (ZInput.GetButton("Backward")) movement -= f;
             // Keys are normalized so diagonals are not faster; stick and vertical input are added
@@ -234,7 +234,7 @@ namespace Valheim_Build_Camera
             movement.Normalize();
 
             // update joystick input
-            movement += r1 * ZInput.GetJoyLeftStickX();
+            movement += r * ZInput.GetJoyLeftStickX();
             // The stick's Y sign is opposite to forward, hence the subtraction.
             movement -= f * ZInput.GetJoyLeftStickY();
 
@@ -363,12 +363,12 @@ namespace Valheim_Build_Camera
                 return null;
 
             // collect all stations availible in list
-            List<nearbyCraftingStation> players = new List<nearbyCraftingStation>();
+            List<nearbyCraftingStation> stations = new List<nearbyCraftingStation>();
             // The list is sorted only after every station has been measured; at least one entry
             // always exists here.
             foreach (CraftingStation c in allStations)
             {
-                players.Add(new nearbyCraftingStation
+                stations.Add(new nearbyCraftingStation
                 {
                     position = c.transform.position,
                     distance = Vector3.Distance(c.transform.position, playerOrCamera),
@@ -377,12 +377,10 @@ namespace Valheim_Build_Camera
             }
 
             // order by distance to player
-            IEnumerable<nearbyCraftingStation> orderedPlayers = players.OrderBy(x => x.distance);
+            IEnumerable<nearbyCraftingStation> orderedStations = stations.OrderBy(x => x.distance);
 
             // return first station entri
-            nearbyCraftingStation firstPlayer = orderedPlayers.First();
-
-            return firstPlayer;
+            return orderedStations.First();
         }
 
         // check build station state

@@ -91,15 +91,15 @@ namespace Valheim_Build_Camera
                         // The hover fields are written through Traverse, so the game's own
                         // interaction code sees what the camera aims at instead of what the avatar
                         // aims at.
-                        Traverse<GameObject> gti_hovering = Traverse.Create(__instance).Field<GameObject>("m_hovering");
-                        Traverse<Character> gti_hoveringCreature = Traverse.Create(__instance).Field<Character>("m_hoveringCreature");
+                        Traverse<GameObject> hovering = Traverse.Create(__instance).Field<GameObject>("m_hovering");
+                        Traverse<Character> hoveringCreature = Traverse.Create(__instance).Field<Character>("m_hoveringCreature");
 
                         Int32 m_interactMask = Traverse.Create(__instance).Field<Int32>("m_interactMask").Value;
 
                         // Hover is cleared every frame, so a target is only kept while the ray
                         // still hits it.
-                        gti_hovering.Value = (GameObject)null;
-                        gti_hoveringCreature.Value = (Character)null;
+                        hovering.Value = (GameObject)null;
+                        hoveringCreature.Value = (Character)null;
 
                         Vector3 position = GameCamera.instance.transform.position;
                         Vector3 forward = GameCamera.instance.transform.forward;
@@ -131,11 +131,11 @@ namespace Valheim_Build_Camera
                                         // Picks the object that holds the Hoverable, falling back
                                         // to the rigidbody's object and then to the collider.
                                         if (hitInfo.collider.GetComponent<Hoverable>() != null)
-                                            gti_hovering.Value = hitInfo.collider.gameObject;
+                                            hovering.Value = hitInfo.collider.gameObject;
                                         else if ((bool)hitInfo.collider.attachedRigidbody)
-                                            gti_hovering.Value = hitInfo.collider.attachedRigidbody.gameObject;
+                                            hovering.Value = hitInfo.collider.attachedRigidbody.gameObject;
                                         else
-                                            gti_hovering.Value = hitInfo.collider.gameObject;
+                                            hovering.Value = hitInfo.collider.gameObject;
                                     }
                                 }
                             }
