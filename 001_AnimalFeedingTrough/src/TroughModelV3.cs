@@ -34,7 +34,7 @@ namespace AnimalFeedingTrough
             model.localScale = Vector3.one;
 
             var shader = Shader.Find("Standard") ?? fallbackShader;
-            if (!(bool)shader) throw new InvalidOperationException("No supported shader is available for the feeding trough.");
+            if (!shader) throw new InvalidOperationException("No supported shader is available for the feeding trough.");
 
             // Beams read these static fields, so the materials must exist before any beam, rune or
             // feed mesh is created. Each Build call replaces them.

@@ -103,9 +103,9 @@ internal static class TroughVariantGeometry {
             // A 20-sided ring of radius 0.65 has sides 2 × 0.65 × sin(π/20) ≈ 0.203 long. The
             // extra 0.025 makes each slat about 0.228 long, so neighbours overlap at the joints
             // instead of leaving gaps.
-            float outerRadius = 1.3f * Mathf.Sin(Mathf.PI / (float)wallSlats) + 0.025f;
+            float outerRadius = 1.3f * Mathf.Sin(Mathf.PI / wallSlats) + 0.025f;
             for (int i = 0; i < wallSlats; i++) {
-                float angle = i * Mathf.PI * 2f / (float)wallSlats;
+                float angle = i * Mathf.PI * 2f / wallSlats;
                 // Yawing by the slat's own angle lays its long X side along the ring and its 0.16
                 // thickness along the radius.
                 AddJointCube(root, "Round wooden wall",

@@ -129,9 +129,7 @@ internal static class TroughVariantIcons
         texture.Apply(false, false);
         texture.wrapMode = TextureWrapMode.Clamp;
         // Pixels-per-unit equal to the width makes the sprite one unit wide.
-        Sprite variantIcon = Sprite.Create(texture, new Rect(0f, 0f, width, height), new Vector2(0.5f, 0.5f), width);
-        Icons[variant] = variantIcon;
-        return variantIcon;
+        return Icons[variant] = Sprite.Create(texture, new Rect(0f, 0f, width, height), new Vector2(0.5f, 0.5f), width);
     }
 
     private static Sprite RenderModelIcon(TroughVariant variant)

@@ -57,9 +57,8 @@ public partial class BuildCameraUi
 						FieldInfo fieldInfo = typeof(CraftingStation).GetField("m_allStations", BindingFlags.Static | BindingFlags.NonPublic);
 						// m_allStations is a private static list, so reflection is used and null
 						// is passed as the target.
-						object obj = fieldInfo.GetValue(null); // null: static field
 						// Cast to List<CraftingStation> and iterate
-						List<CraftingStation> allStations = obj as List<CraftingStation>;
+						List<CraftingStation> allStations = fieldInfo.GetValue(null) as List<CraftingStation>; // null: static field
 						if (allStations != null)
 						{
 							foreach (var station in allStations)

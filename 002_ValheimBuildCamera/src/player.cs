@@ -98,8 +98,8 @@ namespace Valheim_Build_Camera
 
                         // Hover is cleared every frame, so a target is only kept while the ray
                         // still hits it.
-                        hovering.Value = (GameObject)null;
-                        hoveringCreature.Value = (Character)null;
+                        hovering.Value = null;
+                        hoveringCreature.Value = null;
 
                         Vector3 position = GameCamera.instance.transform.position;
                         Vector3 forward = GameCamera.instance.transform.forward;
@@ -107,7 +107,7 @@ namespace Valheim_Build_Camera
                         // Casts up to 50 units from the camera, ignoring hits on the avatar's own
                         // rigidbody.
                         if (Physics.Raycast(position, forward, out RaycastHit hitInfo, 50f, m_interactMask) &&
-                            (!(bool)hitInfo.collider.attachedRigidbody ||
+                            (!hitInfo.collider.attachedRigidbody ||
                             hitInfo.collider.attachedRigidbody.gameObject != __instance.gameObject))
                         {
                             GameObject gameObject = hitInfo.collider.gameObject;
@@ -132,7 +132,7 @@ namespace Valheim_Build_Camera
                                         // to the rigidbody's object and then to the collider.
                                         if (hitInfo.collider.GetComponent<Hoverable>() != null)
                                             hovering.Value = hitInfo.collider.gameObject;
-                                        else if ((bool)hitInfo.collider.attachedRigidbody)
+                                        else if (hitInfo.collider.attachedRigidbody)
                                             hovering.Value = hitInfo.collider.attachedRigidbody.gameObject;
                                         else
                                             hovering.Value = hitInfo.collider.gameObject;
