@@ -43,7 +43,7 @@ namespace Valheim_Build_Camera
 
         // player valid check
         public static Boolean isInBuildMode() =>
-            Player.m_localPlayer && isBuildMode ? true : false;
+            Player.m_localPlayer && isBuildMode;
 
 
         // turn build mode off
@@ -253,10 +253,10 @@ namespace Valheim_Build_Camera
 
         // player collision with object check
         public static Boolean playerIsBlocked(Player p) =>
-            p.IsTeleporting() == false &&
-            p.IsSleeping() == false &&
-            p.IsDead() == false &&
-            p.InCutscene() == false ? false : true;
+            p.IsTeleporting() ||
+            p.IsSleeping() ||
+            p.IsDead() ||
+            p.InCutscene();
 
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace Valheim_Build_Camera
 
 
         public static Boolean isLocalPlayer(in Player player) =>
-            Player.m_localPlayer && (player == Player.m_localPlayer) ? true : false;
+            Player.m_localPlayer && player == Player.m_localPlayer;
 
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace Valheim_Build_Camera
         /// </summary>
         private static Boolean isTool(in ItemDrop.ItemData itemData) =>
             tools.toolSet.Contains(itemData?.m_shared.m_name) &&
-            itemData?.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Tool ? true : false;
+            itemData?.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Tool;
 
         public static Boolean isToolEquipped(in Player player)
         {
