@@ -160,7 +160,7 @@ namespace AnimalFeedingTrough
     [HarmonyPatch(typeof(ZNetScene), "CreateObject")]
     internal static class TroughPrefabHashMigration
     {
-        private const int PreviousPrefabHash = 160077371;
+        internal const int PreviousPrefabHash = 160077371;
 
         private static void Prefix(ZDO zdo)
         {
@@ -170,17 +170,15 @@ namespace AnimalFeedingTrough
     }
 
     /// <summary>
-    /// Hash lookups made outside CreateObject are redirected the same way. Keep this constant equal
-    /// to the one in TroughPrefabHashMigration.
+    /// Hash lookups made outside CreateObject are redirected the same way, from the same previous
+    /// hash.
     /// </summary>
     [HarmonyPatch(typeof(ZNetScene), nameof(ZNetScene.GetPrefab), new Type[] { typeof(int) })]
     internal static class TroughPrefabHashLookup
     {
-        private const int PreviousPrefabHash = 160077371;
-
         private static void Prefix(ref int hash)
         {
-            if (hash == PreviousPrefabHash)
+            if (hash == TroughPrefabHashMigration.PreviousPrefabHash)
                 hash = AnimalFeedingTroughPlugin.PrefabName.GetStableHashCode();
         }
     }
@@ -213,7 +211,7 @@ namespace AnimalFeedingTrough
             if (!_bundle) throw new InvalidOperationException("The embedded feeding trough AssetBundle could not be loaded.");
             if (!_prefab) _prefab = _bundle.LoadAsset<GameObject>(PrefabAsset);
             if (!_prefab) throw new InvalidOperationException("The feeding trough prefab is missing from the AssetBundle.");
-            GameObject model = UnityEngine.Object.Instantiate(_prefab, parent, false); model.name = "AnimalFeedingTroughModelV3";
+            GameObject model = UnityEngine.Object.Instantiate(_prefab, parent, false); model.name = TroughModelV3.RootName;
             // Every transform under the parent is visited, including the disabled chest children,
             // not only the new model.
             TroughVariantGeometry.Apply(model, variant); foreach (Transform child in parent.GetComponentsInChildren<Transform>(true)) {

@@ -13,7 +13,6 @@ namespace AnimalFeedingTrough;
 public sealed class TroughFeeder : MonoBehaviour
 {
     private const float AttractionRange = 16f;
-    private const string ServingMarker = "selvero_trough_serving";
 
     /// <summary>
     /// These private game members are looked up by name and may resolve to null. Each use checks
@@ -53,7 +52,7 @@ public sealed class TroughFeeder : MonoBehaviour
         _visibleFeeds.Clear();
         foreach (Transform transform in GetComponentsInChildren<Transform>(true))
         {
-            if (transform.name == "VisibleFeed")
+            if (transform.name == TroughModelV3.FeedName)
             {
                 _visibleFeeds.Add(transform.gameObject);
             }
@@ -305,7 +304,7 @@ public sealed class TroughFeeder : MonoBehaviour
         if (servingView && servingView.IsValid() && servingView.IsOwner())
         {
             // Only the owner writes to the serving's network data.
-            servingView.GetZDO().Set(ServingMarker, true);
+            servingView.GetZDO().Set(TroughServingProtection.Marker, true);
         }
 
         // Hide the serving's own visuals; the trough's feed model shows the food.

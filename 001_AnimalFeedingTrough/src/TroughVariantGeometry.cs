@@ -74,7 +74,7 @@ internal static class TroughVariantGeometry {
                 if (child.name.EndsWith(" outward rim", System.StringComparison.Ordinal)) wall = renderer.sharedMaterial;
                 else if (child.name == "Basin bottom") bottom = renderer.sharedMaterial;
                 else if (child.name.EndsWith(" iron leg and band", System.StringComparison.Ordinal)) iron = renderer.sharedMaterial;
-                else if (child.name == "VisibleFeed") feed = renderer.sharedMaterial;
+                else if (child.name == TroughModelV3.FeedName) feed = renderer.sharedMaterial;
             }
             // Without all four materials the base trough is kept unchanged. When several children
             // match a rule, the last one found supplies the material.
@@ -138,7 +138,7 @@ internal static class TroughVariantGeometry {
             }
 
             GameObject surface = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
-            surface.name = "VisibleFeed"; surface.transform.SetParent(root, false);
+            surface.name = TroughModelV3.FeedName; surface.transform.SetParent(root, false);
             surface.transform.localPosition = new Vector3(0f, 0.255f, 0f);
             // A radius of 0.54 keeps the feed disc inside the wall's inner face at 0.57, and y
             // 0.255 lies within the wall's height of 0.09 to 0.29.
@@ -184,7 +184,7 @@ internal static class TroughVariantGeometry {
                 MeshFilter filter = child.GetComponent<MeshFilter>();
                 // Only the feed surface has its vertices bent. Every other part stays rigid and is
                 // only moved and turned.
-                if (child.name == "VisibleFeed" && filter && filter.sharedMesh) filter.sharedMesh = BendMesh(filter.sharedMesh, radius);
+                if (child.name == TroughModelV3.FeedName && filter && filter.sharedMesh) filter.sharedMesh = BendMesh(filter.sharedMesh, radius);
             }
         }
 
@@ -197,7 +197,7 @@ internal static class TroughVariantGeometry {
                 if (child.name.EndsWith(" outward rim", System.StringComparison.Ordinal) || child.name == "Basin bottom") {
                     Vector3 s = child.localScale; s.x *= factor; child.localScale = s;
                 }
-                if (child.name == "VisibleFeed") {
+                if (child.name == TroughModelV3.FeedName) {
                     MeshFilter filter = child.GetComponent<MeshFilter>();
                     // The feed mesh is copied before editing, so the shared source mesh stays
                     // untouched for every other trough that uses it.
@@ -332,7 +332,7 @@ internal static class TroughVariantGeometry {
                 if (child.name.EndsWith(" outward rim", System.StringComparison.Ordinal)) wall = renderer.sharedMaterial;
                 else if (child.name == "Basin bottom") bottom = renderer.sharedMaterial;
                 else if (child.name.EndsWith(" foot", System.StringComparison.Ordinal)) iron = renderer.sharedMaterial;
-                else if (child.name == "VisibleFeed") feed = renderer.sharedMaterial;
+                else if (child.name == TroughModelV3.FeedName) feed = renderer.sharedMaterial;
             }
             // If any of the four materials is missing, the base trough is left as it was and keeps
             // the scale Apply gave it.
@@ -399,7 +399,7 @@ internal static class TroughVariantGeometry {
         }
 
         private static GameObject CreateLFeedSurface(Transform root, Material material) {
-            GameObject surface = new GameObject("VisibleFeed"); surface.transform.SetParent(root, false);
+            GameObject surface = new GameObject(TroughModelV3.FeedName); surface.transform.SetParent(root, false);
             // d = 0.37 keeps the surface inside the walls' inner faces at 0.39. U = 2.6 reaches
             // the closed ends, and y 0.75 lies below the wall tops at 0.9.
             const float y = .75f, d = .37f, U = 2.6f;

@@ -148,7 +148,7 @@ internal static class TroughVariantIcons
             // Layer 31 must match the camera and light culling masks so the world scene stays out
             // of the icon.
             item.gameObject.layer = 31; // Camera below renders only this isolated stage.
-            if (item.name == "VisibleFeed")
+            if (item.name == TroughModelV3.FeedName)
             {
                 item.gameObject.SetActive(true);
             }

@@ -9,7 +9,7 @@ namespace Valheim_Build_Camera
     /// <summary>
     /// The plugin id must match the id given to Harmony below.
     /// </summary>
-    [BepInPlugin("AtzesBuildCamMod", "Briritor's Build Camera", "2.4.1")]
+    [BepInPlugin(kernal.AppInfo.appMID, kernal.AppInfo.appPLN, kernal.AppInfo.appVER)]
     [BepInProcess("valheim.exe")]
     [HarmonyPatch]
 
@@ -24,7 +24,7 @@ namespace Valheim_Build_Camera
             // whole session.
             this.gameObject.AddComponent<BuildCameraUi.windowConfigs>();
 
-            var loadedPatches = new Harmony("AtzesBuildCamMod");
+            var loadedPatches = new Harmony(kernal.AppInfo.appMID);
             loadedPatches.PatchAll(Assembly.GetExecutingAssembly());
         }
     }

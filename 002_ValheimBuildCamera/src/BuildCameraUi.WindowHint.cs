@@ -105,7 +105,7 @@ public partial class BuildCameraUi
 				if (BuildCameraUi.windowHint.wndHint == null)
 				{
 					// ===== ROOT COMPONENT =====
-					BuildCameraUi.windowHint.wndHint = new GameObject("BuildCamHintFrame");
+					BuildCameraUi.windowHint.wndHint = new GameObject(kernal.AppInfo.objHintFrame);
 					// Parent it to the HUD so it is positioned correctly
 					BuildCameraUi.windowHint.wndHint.transform.SetParent(Hud.instance.transform, false);
 
@@ -124,7 +124,7 @@ public partial class BuildCameraUi
 					rtBg.sizeDelta = new Vector2(510f, 20f);
 
 					// ===== TEXT CHILD =====
-					var txtGO = new GameObject("BuildCamHintText");
+					var txtGO = new GameObject(kernal.AppInfo.objHintText);
 					txtGO.transform.SetParent(BuildCameraUi.windowHint.wndHint.transform, false);
 
 					var txt = txtGO.AddComponent<Text>();

@@ -282,7 +282,7 @@ namespace Valheim_Build_Camera
                 {
                     // It is parented to the camera with local offsets kept, so the light and
                     // demister follow the view.
-                    gadgetBuildCamera = new GameObject("BuildCamGadget");
+                    gadgetBuildCamera = new GameObject(kernal.AppInfo.objGadget);
                     gadgetBuildCamera.transform.SetParent(gc.transform, false);
 
                     if (ModSettings.getCfg.boolBuildLight)
@@ -297,7 +297,7 @@ namespace Valheim_Build_Camera
 
                     if (ModSettings.getCfg.boolBuildDemist)
                     {
-                        GameObject gadgetDemist = new GameObject("BuildCamDemist");
+                        GameObject gadgetDemist = new GameObject(kernal.AppInfo.objDemist);
                         gadgetDemist.transform.SetParent(gadgetBuildCamera.transform, false);
                         gadgetDemist.transform.localPosition = new Vector3(0f, 0f, 1.5f);
 

@@ -452,8 +452,8 @@ namespace Valheim_Build_Camera
             public static readonly string strCamSpeedMulti = "Multiplies the speed at which the build camera pans (i.e. moves around WASD). Lower values make it slower.";
 
             //! Hotkeys Section
-            public static readonly string strSwitchBuildCam = "Hotkey to toggle build camera. See also: https://docs.unity.com/en-us/engine/6000.6/script-reference/unityengine/keycode#fields";
-            public static readonly string strSwitchCamSet = "Hotkey(s) to toggle build camera settings. See also: https://docs.unity.com/en-us/engine/6000.6/script-reference/unityengine/keycode#fields";
+            public static readonly string strSwitchBuildCam = "Hotkey to toggle build camera. See also: " + AppInfo.keyPage;
+            public static readonly string strSwitchCamSet = "Hotkey(s) to toggle build camera settings. See also: " + AppInfo.keyPage;
 
             //! Text UI Section
             public static readonly string strTextCamOff = "Info Text Build Camera Off";
