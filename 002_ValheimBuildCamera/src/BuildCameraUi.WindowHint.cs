@@ -141,7 +141,7 @@ public partial class BuildCameraUi
 					// background exactly.
 					rtTxt.sizeDelta = Vector2.zero; // let it stretch with parent
 				} // == null
-			} // SeTcomponents
+			} // setComponents
 		} // setHint 
 
 	} // windowHint 
